@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BlockOutline : MonoBehaviour
+{
+    public Sprite bottomBorder;
+    public Sprite rightBorder;
+    public Sprite bothBorders;
+}
