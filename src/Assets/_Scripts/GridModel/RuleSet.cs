@@ -52,7 +52,7 @@ namespace GridModel
             var done = true;
             foreach (var rule in Rules)
             {
-                done = done && rule.ParseBlocks(array);
+                done = rule.ParseBlocks(array) && done;
             }
             return done;
         }
