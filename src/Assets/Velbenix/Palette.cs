@@ -148,6 +148,7 @@ public class Palette : MonoBehaviour
         { 
             juicy.StopAnimation();
             CheckToStopCoroutine();
+            currentCoroutine = StartCoroutine(AnimateOpenPalette());
         }
 
         isOpening = true;
@@ -159,6 +160,7 @@ public class Palette : MonoBehaviour
         {
             juicy.StopAnimation();
             CheckToStopCoroutine();
+            currentCoroutine = StartCoroutine(AnimateClosePalette());
         }
 
         isOpening = false;

@@ -61,6 +61,7 @@ internal class DownTimer
 			if(Minutes == 0)
             {
 				ZeroOut();
+				callback?.Invoke(this);
 				return;
             }
 
