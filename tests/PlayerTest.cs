@@ -53,6 +53,5 @@ public abstract class PlayerTest : IDisposable
         for (int i = 0; i < colors.Length; i++) Play("click Paint_" + (colors[i] == 'R' ? 0 : 1), $"click {grid}/Block_{i % 2}_{i / 2}");
     }
 
-    protected static AudioSource Track(string clip) => Get<AudioSource>("Main Camera") == null ? null :
-        GameObject.Find("Main Camera").GetComponents<AudioSource>().Single(source => source.clip?.name == clip);
+    protected static AudioSource Track(string clip) => GameObject.Find("Main Camera").GetComponents<AudioSource>().Single(source => source.clip?.name == clip);
 }

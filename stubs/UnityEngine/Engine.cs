@@ -22,7 +22,6 @@ namespace UnityEngine
         {
             objects.Clear();
             coroutines.Clear();
-            Time.frameCount = 0;
             Time.realtimeSinceStartup = 0;
             Input.mousePosition = Vector3.zero;
             Input.mouseButtonHeld = false;
@@ -49,7 +48,6 @@ namespace UnityEngine
         // One frame: Start for the scripts not yet started, in the order their objects were made, then Update, then coroutines
         public static void Frame()
         {
-            Time.frameCount++;
             Time.realtimeSinceStartup += Time.deltaTime;
             var behaviours = Scene().SelectMany(o => o.GetComponents<MonoBehaviour>()).ToList();
             foreach (var behaviour in behaviours.Where(b => !b.started && b.enabled).ToList())
@@ -113,7 +111,6 @@ namespace UnityEngine
         // A fixed simulated frame, exact in binary, so that waits take no real time and runs repeat
         public static float deltaTime => 1f / 32f;
         public static float realtimeSinceStartup { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public static class Input
