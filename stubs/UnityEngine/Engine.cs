@@ -28,7 +28,7 @@ namespace UnityEngine
             loading = true;
             try { buildScene(); }
             finally { loading = false; }
-            foreach (var behaviour in Scene().SelectMany(Behaviours).ToList()) Send(behaviour, "Awake");
+            foreach (var behaviour in Scene().SelectMany(o => o.GetComponents<MonoBehaviour>()).ToList()) Send(behaviour, "Awake");
         }
 
         // Keeps an object out of the scene, to be instantiated
