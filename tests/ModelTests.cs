@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GridModel;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -14,15 +15,15 @@ public class ModelTests
     static PuzzleData Data(int width, int height, params Color[] colors) =>
         new PuzzleData { Width = width, Height = height, Blocks = colors.Select(color => new Block(color)).ToList() };
 
-    // 4 by 4, each quarter one colour: top left red, top right green, bottom left blue, bottom right white
-    static GridModel.Puzzle Quarters()
+    // Each quarter one colour: top left red, top right green, bottom left blue, bottom right white
+    static GridModel.Puzzle Quarters(int width = 4, int height = 4)
     {
         var blocks = new List<Color>();
-        for (int y = 0; y < 4; y++)
-            for (int x = 0; x < 4; x++)
-                blocks.Add(y < 2 ? (x < 2 ? Red : Green) : (x < 2 ? Blue : White));
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+                blocks.Add(y < height / 2 ? (x < width / 2 ? Red : Green) : (x < width / 2 ? Blue : White));
         var puzzle = new GridModel.Puzzle();
-        puzzle.SetPuzzle(Data(4, 4, blocks.ToArray()));
+        puzzle.SetPuzzle(Data(width, height, blocks.ToArray()));
         return puzzle;
     }
 
@@ -33,6 +34,12 @@ public class ModelTests
         Assert.Equal((2, true), (rules[Red].Count, rules[Red].Contiguous));
         Assert.Equal((2, false), (rules[Green].Count, rules[Green].Contiguous));
         Assert.Equal((1, false), (rules[Blue].Count, rules[Blue].Contiguous));
+
+        var reparsed = new RuleSet(Line(Red, Red));
+        reparsed.ParseRulesFromArray(Line(Blue, Green, Blue));
+        Assert.True(reparsed.Colors.SetEquals(new[] { Blue, Green }));
+        Assert.Equal(2, reparsed.RuleDictionary.Count);
+        Assert.Equal((2, false), (reparsed.RuleDictionary[Blue].Count, reparsed.RuleDictionary[Blue].Contiguous));
     }
 
     [Fact]
@@ -44,6 +51,7 @@ public class ModelTests
         Assert.True(together.CurrentlyFulfilled);
         Assert.False(together.ParseBlocks(Line(Red, Color.clear, Red)));
         Assert.False(together.CurrentlyFulfilled);
+        Assert.False(together.ParseBlocks(Line(Red, Red, Color.clear, Red)));
         Assert.True(scattered.ParseBlocks(Line(Red, Color.clear, Red)));
         Assert.False(scattered.ParseBlocks(Line(Red, Red, Red)));
     }
@@ -61,9 +69,9 @@ public class ModelTests
     [InlineData("Grid_BL", 0f, 0f, 1f)]
     public void EachSubGridOpensItsOwnQuarter(string name, float r, float g, float b)
     {
-        var puzzle = Quarters();
+        var puzzle = Quarters(6, 4);
         puzzle.SetSubPuzzle(new GameObject(name, typeof(SubGrid)).GetComponent<SubGrid>().GetIndex());
-        for (int x = 0; x < 2; x++)
+        for (int x = 0; x < 3; x++)
             for (int y = 0; y < 2; y++)
                 Assert.Equal(new Color(r, g, b), puzzle.GetSolutionBlockColor(x, y));
         Assert.Equal(2, puzzle.GetRuleSetFromAllRows().Count());
@@ -102,6 +110,17 @@ public class ModelTests
     }
 
     [Fact]
+    public void ARemixOfAPuzzleWiderThanItIsTallPaintsOnlyItsOwnBlocks()
+    {
+        var puzzle = Quarters(6, 4);
+        Randomizer.Initialize(puzzle);
+        for (int i = 0; i < 20; i++)
+            new Randomizer().Randomize(Blue);
+        puzzle.RefreshRules();
+        Assert.All(puzzle.GetRuleSetFromAllRows(), rules => Assert.Equal(6, rules.RuleDictionary.Values.Sum(rule => rule.Count)));
+    }
+
+    [Fact]
     public void AGridSavedAsJsonDataLoadsBackWithItsUnpaintedBlocksClear()
     {
         var puzzle = new GridModel.Puzzle();
@@ -116,5 +135,8 @@ public class ModelTests
         Assert.Equal(Green, loaded.GetBlockColor(1, 0));
         Assert.Equal(Color.clear, loaded.GetBlockColor(0, 0));
         Assert.Equal(Color.clear, loaded.GetRowBlock(1, 1).BlockColor);
+
+        var read = new JsonData(JSON.Parse(@"{""width"": 2, ""height"": 2, ""colors"": [], ""puzzle"": [[""Red"", ""Red""], [""Red"", ""Red""]], ""isSolved"": true}"));
+        Assert.True(new GridModel.Grid(read).Solved);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for SimpleJSON, the one-file JSON parser that Unity projects copy into their Assets (no registry serves it):
-// only what the game calls, JSON.Parse, JSONNode's indexers, Count and its string and int conversions.
+// only what the game calls, JSON.Parse, JSONNode's indexers, Count and its string, int and bool conversions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,6 +37,8 @@ namespace SimpleJSON
         public static implicit operator int(JSONNode node) =>
             node?.value is double number ? (int)number :
             double.TryParse((string)node, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (int)number : 0;
+
+        public static implicit operator bool(JSONNode node) => bool.TryParse((string)node, out bool flag) && flag;
 
         internal static JSONNode Read(string json, ref int at)
         {

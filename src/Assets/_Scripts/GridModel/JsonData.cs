@@ -53,6 +53,7 @@ namespace GridModel
                     puzzle[i][j] = (string)data["puzzle"][i][j];
                 }
             }
+            isSolved = (bool)data["isSolved"];
 
         }
 

@@ -114,8 +114,8 @@ namespace GridModel
             var halfWidth = Width / 2;
             var halfHeight = Height / 2;
 
-            var offsetSolutionRow = (index % 2 == 0) ? 0 : halfWidth;
-            var offsetSolutionColumn = (index > 1) ? 0 : halfHeight;
+            var offsetSolutionRow = (index % 2 == 0) ? 0 : halfHeight;
+            var offsetSolutionColumn = (index > 1) ? 0 : halfWidth;
             var partitionWidth = Width / 2;
             var partitionHeight = Height / 2;
 

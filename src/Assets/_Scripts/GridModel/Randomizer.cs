@@ -65,7 +65,7 @@ namespace GridModel
             {
                 for (int y = 0; y < puzzle.Height; y++)
                 {
-                    RandomizeBlock(y, x, color);
+                    RandomizeBlock(x, y, color);
                 }
             }
         }
@@ -76,7 +76,7 @@ namespace GridModel
             {
                 for (int y = 0; y < puzzle.Width; y++)
                 {
-                    RandomizeBlock(x, y, color);
+                    RandomizeBlock(y, x, color);
 
                 }
             }

@@ -53,7 +53,7 @@ namespace GridModel
                 }
                 --blockCount;
             }
-            return blockCount == 0;
+            return blockCount == 0 && canFinish.Count(block => block.BlockColor == Color) == Count;
         }
 
         private bool ParseNonContiguous(BlockArray array)

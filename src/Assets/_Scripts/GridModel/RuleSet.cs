@@ -60,6 +60,8 @@ namespace GridModel
         public void ParseRulesFromArray(BlockArray array)
         {
             Rules.Clear();
+            Colors.Clear();
+            RuleDictionary.Clear();
             foreach (var block in array.Blocks)
             {
                 AddColor(block.BlockColor);
