@@ -82,6 +82,22 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
+    public void ASolvedQuarterCountsOnceHoweverOftenItIsRepaintedOrReopened()
+    {
+        Player.Start();
+        Play("click Puzzle_0");
+        foreach (var (grid, colors) in Quarters.Take(3))
+        {
+            Paint(grid, colors);
+            Play($"click {grid}/Block_1_1", $"click {grid}/Block_1_1");
+            Assert.StartsWith("Amazing!", Line);
+            Play("click Back Arrow");
+        }
+        Play("click Grid_TR", "click Paint_0", "click Grid_TR/Block_1_1");
+        Assert.StartsWith("This looks great!", Line);
+    }
+
+    [Fact]
     public void J6_GoingBackSavesTheProgressWhichTheCanvasAndTheReopenedPuzzleShow()
     {
         Player.Start();
@@ -124,6 +140,12 @@ public class GameTests : PlayerTest
         music.FadeCurrentAudio(0.2f);
         Play("wait 1.5");
         Assert.Equal((true, 0.2f), (Track("Puzzle").isPlaying, Track("Puzzle").volume));
+        music.FadeCurrentAudio(0.4f);
+        Play("wait 1.5");
+        Assert.Equal(0.4f, Track("Puzzle").volume);
+        music.FadeCurrentAudio(0.1f);
+        Assert.Equal(0.4f, Track("Puzzle").volume);
+        Play("wait 1.5");
         music.PlayTitle();
         Play("wait 1.5");
         Assert.Equal((true, 0.5f), (Track("Title").isPlaying, Track("Title").volume));
@@ -139,6 +161,8 @@ public class GameTests : PlayerTest
         Assert.True(Get<Image>("Text Box").enabled);
         Assert.InRange(Get<Image>("Text Box").color.a, 0.01f, 0.99f);
         Assert.Equal(0, text.maxVisibleCharacters);
+        Play("wait 0.2");
+        Assert.InRange(text.maxVisibleCharacters, 1, 9);
         Play("wait 0.5");
         Assert.True(Get<Animator>("Bob").GetBool("isTalking"));
         Assert.InRange(text.maxVisibleCharacters, 1, text.text.Length - 1);
@@ -164,8 +188,12 @@ public class GameTests : PlayerTest
         Play("wait 1");
         Assert.Equal("(1.00, 1.00, 1.00) (-4.00, -3.00, 0.00)", bob.localScale + " " + bob.localPosition);
         var popIn = bob.GetComponent<JuicyUI>();
+        popIn.useOffset = true;
+        popIn.startPosition = new Vector3(0f, 1f);
         popIn.RunAnimation();
-        Assert.Equal(Vector3.zero.ToString(), bob.localScale.ToString());
+        Play("wait 1.5");
+        popIn.RunAnimation();
+        Assert.Equal("(0.00, 0.00, 0.00) (-4.00, -2.00, 0.00)", bob.localScale + " " + bob.localPosition);
         Play("wait 0.5");
         popIn.StopAnimation();
         float stoppedAt = bob.localScale.x;

@@ -333,6 +333,7 @@ public class PuzzleManager : MonoBehaviour
 
     public void SetSubPuzzle(int index, GameObject selectedGrid) {
         currentPuzzle.SetSubPuzzle(index);
+        currentPuzzle.SetSubPuzzleSolved(CheckIfSolved());
         currentSubGrid = selectedGrid;
 
         GameObject helpButton = GameObject.Find("Help Button");
@@ -509,15 +510,16 @@ public class PuzzleManager : MonoBehaviour
             UpdateRules(item.pair.Value, item.index, ROW, rulesInRow, row);
         }
 
-        // Check if the sub puzzle is solved; if it is, change dialogue box accordingly
+        // Check if the sub puzzle is newly solved; if it is, change dialogue box accordingly
         bool isSolved = CheckIfSolved();
-        if (isSolved == true) {
+        if (isSolved == true && currentPuzzle.IsSubPuzzleSolved() == false) {
             numGridsSolved++;
             if (numGridsSolved < NUM_GRIDS) {
                 textBox.NewDialogue("Amazing! This piece of the puzzle is finished. On to the next one!", 0);
                 currentPuzzle.SetSubPuzzleSolved(true);
             } else {
                 textBox.NewDialogue("Congratulations! You've finished the puzzle!", 0);
+                currentPuzzle.SetSubPuzzleSolved(true);
                 currentPuzzle.SetFullPuzzleSolved(true);
             }
         }

@@ -25,6 +25,7 @@ public class JuicyUI : MonoBehaviour
 
     private Vector3 endScale = Vector3.zero;
     private Vector3 endPosition = Vector3.zero;
+    private Vector3 fromPosition = Vector3.zero;
 
     private Coroutine currentCoroutine = null;
 
@@ -66,10 +67,11 @@ public class JuicyUI : MonoBehaviour
     {
             endScale = transform.localScale;
             endPosition = transform.localPosition;
+            fromPosition = startPosition;
 
         if (useOffset)
         {
-            startPosition += endPosition;
+            fromPosition += endPosition;
         }
     }
 
@@ -84,7 +86,7 @@ public class JuicyUI : MonoBehaviour
     public IEnumerator Animation()
     {
         transform.localScale = startScale;
-        transform.localPosition = startPosition;
+        transform.localPosition = fromPosition;
 
         yield return new WaitForSecondsRealtime(delay);
 
@@ -99,7 +101,7 @@ public class JuicyUI : MonoBehaviour
             lastTime = Time.realtimeSinceStartup;
 
             Vector3 tempScale = Vector3.LerpUnclamped(startScale, endScale, scaleCurve.Evaluate(percent));
-            Vector3 tempPosition = Vector3.LerpUnclamped(startPosition, endPosition, positionCurve.Evaluate(percent));
+            Vector3 tempPosition = Vector3.LerpUnclamped(fromPosition, endPosition, positionCurve.Evaluate(percent));
 
             transform.localScale = tempScale;
             transform.localPosition = tempPosition;

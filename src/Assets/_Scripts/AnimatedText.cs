@@ -69,6 +69,7 @@ public class AnimatedText : MonoBehaviour {
         textComponent.color = new Color(textComponent.color.r, textComponent.color.g, textComponent.color.b, 1f);
 
         // typewrite
+        time = 0f;
         float startNumChars = 0f;
         float endNumChars = line.Length;
         bobAnimator.SetBool("isTalking", true);

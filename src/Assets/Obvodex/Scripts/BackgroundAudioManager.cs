@@ -116,7 +116,8 @@ public class BackgroundAudioManager : MonoBehaviour
         float lastTime = Time.realtimeSinceStartup;
         float startVolume = player.volume;
 
-        bool isStartMaxVol = startVolume > targetVolume;
+        bool isStartMaxVol = startVolume == this.maxVolume;
+        bool isTargetMaxVol = targetVolume == this.maxVolume;
 
         do
         {
@@ -128,7 +129,7 @@ public class BackgroundAudioManager : MonoBehaviour
             {
                 startVolume = this.maxVolume;
             }
-            else if (isStartMaxVol == false)
+            if (isTargetMaxVol == true)
             {
                 targetVolume = this.maxVolume;
             }
@@ -176,7 +177,7 @@ public class BackgroundAudioManager : MonoBehaviour
         };
 
         currentFader = this.FadeAudioSource(this.audioSources[activeIndex], CrossfadeDuration, newVolume, NullOutFader);
-        this.StartCoroutine(currentFader);
+        this.StartFadeCoroutine(this.activeIndex, currentFader);
     }
 
     public void StopCurrentAudio()
