@@ -178,13 +178,13 @@ public class PuzzleManager : MonoBehaviour
 
             Vector3 incrementIndex = new Vector3((END_ROW.x - INIT.x) / width, (END_COL.y - INIT.y) / height, 1);
             for (int i = 0; i < width * height; i++) {
-                int index1 = i % (int)width;
-                int index2 = i / (int)width;
+                int x = i % (int)width;
+                int y = i / (int)width;
 
-                Block block = grid.GetBlock(index1, index2);
+                Block block = grid.GetBlock(x, y);
                 Color blockColor = block.BlockColor;
 
-                Vector3 pos = new Vector3(INIT.x + (index1 * incrementIndex.x), INIT.y + (index2 * incrementIndex.y), 0);
+                Vector3 pos = new Vector3(INIT.x + (x * incrementIndex.x), INIT.y + (y * incrementIndex.y), 0);
                 GameObject pixel = Instantiate(puzzlePixel, puzzle.transform);
 
                 // Have to scale puzzle image to appropriate size
@@ -551,16 +551,16 @@ public class PuzzleManager : MonoBehaviour
 
             numCircle.GetComponent<Image>().color = colorCircle;
             num.GetComponent<Text>().color = numColor;
-            foreach (Outline outlines in num.GetComponents<Outline>()) {
-                outlines.effectColor = outlineColor;
+            foreach (Outline outline in num.GetComponents<Outline>()) {
+                outline.effectColor = outlineColor;
             }
         }
     }
 
     private bool CheckIfSolved() {
-        bool grid1 = currentPuzzle.GetRuleSetFromAllColumns().All((rules) => rules.AllRulesOk());
-        bool grid2 = currentPuzzle.GetRuleSetFromAllRows().All((rules) => rules.AllRulesOk());
-        return grid1 && grid2;
+        bool colsSolved = currentPuzzle.GetRuleSetFromAllColumns().All((rules) => rules.AllRulesOk());
+        bool rowsSolved = currentPuzzle.GetRuleSetFromAllRows().All((rules) => rules.AllRulesOk());
+        return colsSolved && rowsSolved;
     }
     
     #endregion

@@ -56,7 +56,7 @@ public class BackgroundAudioManager : MonoBehaviour
 
         if (isCrossfading == true)
         {
-            System.Action ChangeFaderToNotNull;
+            System.Action ChangeNextFaderToNull;
             System.Action ChangeFaderToNull;
 
             AudioSource currentSource = this.audioSources[this.activeIndex];
@@ -80,12 +80,12 @@ public class BackgroundAudioManager : MonoBehaviour
 
             IEnumerator nextFader;
 
-            ChangeFaderToNotNull = () =>
+            ChangeNextFaderToNull = () =>
             {
                 nextFader = null;
             };
 
-            nextFader = this.FadeAudioSource(nextSource, CrossfadeDuration, this.maxVolume, ChangeFaderToNotNull);
+            nextFader = this.FadeAudioSource(nextSource, CrossfadeDuration, this.maxVolume, ChangeNextFaderToNull);
             this.StartFadeCoroutine(nextIndex, nextFader);
 
             this.activeIndex = nextIndex;

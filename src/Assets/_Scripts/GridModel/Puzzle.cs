@@ -56,14 +56,14 @@ namespace GridModel
                 RowSolutions.Add(new BlockArray());
                 RowPlayers.Add(new BlockArray());
             }
-            foreach (var z in solution.Blocks.Select((block, index) => new { block = block, index = index }))
+            foreach (var item in solution.Blocks.Select((block, index) => new { block = block, index = index }))
             {
                 Height = solution.Height;
                 Width = solution.Width;
-                var y = z.index / solution.Width;
-                var x = z.index % solution.Width;
-                ColsSolutions[x].Blocks.Add(z.block);
-                RowSolutions[y].Blocks.Add(z.block);
+                var y = item.index / solution.Width;
+                var x = item.index % solution.Width;
+                ColsSolutions[x].Blocks.Add(item.block);
+                RowSolutions[y].Blocks.Add(item.block);
                 ColsPlayers[x].Blocks.Add(new Block() { BlockColor = Color.clear });
                 RowPlayers[y].Blocks.Add(new Block() { BlockColor = Color.clear });
             }

@@ -72,11 +72,11 @@ namespace GridModel
 
         private void RandomizeByRow(Color color)
         {
-            for (int x = 0; x < puzzle.Height; x++)
+            for (int y = 0; y < puzzle.Height; y++)
             {
-                for (int y = 0; y < puzzle.Width; y++)
+                for (int x = 0; x < puzzle.Width; x++)
                 {
-                    RandomizeBlock(y, x, color);
+                    RandomizeBlock(x, y, color);
 
                 }
             }

@@ -68,13 +68,13 @@ namespace GridModel
             }
             foreach (var color in Colors)
             {
-                var lastOccurence = array.Blocks.Where(block => block.BlockColor == color).Count();
+                var occurrences = array.Blocks.Where(block => block.BlockColor == color).Count();
                 Predicate<Block> colorPredicate = block => block.BlockColor == color;
                 var firstPosition = array.Blocks.FindIndex(colorPredicate);
                 var lastPosition = array.Blocks.FindLastIndex(colorPredicate);
-                var isContiguous = (lastOccurence != 1 && lastPosition - firstPosition + 1 == lastOccurence);
+                var isContiguous = (occurrences != 1 && lastPosition - firstPosition + 1 == occurrences);
 
-                var rule = new Rule { Color = color, Contiguous = isContiguous, Count = lastOccurence };
+                var rule = new Rule { Color = color, Contiguous = isContiguous, Count = occurrences };
                 Rules.Add(rule);
                 RuleDictionary.Add(color, rule);
             }
