@@ -169,8 +169,8 @@ public class PuzzleManager : MonoBehaviour
         GridModel.Grid grid = LoadPlayerPuzzle(file.Replace(".json", string.Empty));
 
         if (grid != null) {
-            float width = grid.Cols.Count;
-            float height = grid.Rows.Count;
+            int width = grid.Cols.Count;
+            int height = grid.Rows.Count;
 
             Vector3 INIT = PuzzlePixel.INIT_POSITION;
             Vector3 END_ROW = PuzzlePixel.END_ROW;
@@ -178,8 +178,8 @@ public class PuzzleManager : MonoBehaviour
 
             Vector3 incrementIndex = new Vector3((END_ROW.x - INIT.x) / width, (END_COL.y - INIT.y) / height, 1);
             for (int i = 0; i < width * height; i++) {
-                int x = i % (int)width;
-                int y = i / (int)width;
+                int x = i % width;
+                int y = i / width;
 
                 Block block = grid.GetBlock(x, y);
                 Color blockColor = block.BlockColor;
@@ -188,7 +188,6 @@ public class PuzzleManager : MonoBehaviour
                 GameObject pixel = Instantiate(puzzlePixel, puzzle.transform);
 
                 // Have to scale puzzle image to appropriate size
-                Vector3 pixelSize = pixel.GetComponent<SpriteRenderer>().bounds.size;
                 pixel.transform.localScale = new Vector3(0.1461034f, 0.1461034f, 1);
                 pixel.transform.localPosition = pos;
                 pixel.GetComponent<SpriteRenderer>().color = blockColor;

@@ -18,8 +18,6 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Sprite sprite;
-
-        public Bounds bounds => new Bounds { size = transform.lossyScale };
     }
 
     public class BoxCollider2D : Behaviour

@@ -118,14 +118,9 @@ namespace UnityEngine.EventSystems
 
 namespace TMPro
 {
-    public class TMP_TextInfo
-    {
-    }
-
     public class TMP_Text : UnityEngine.UI.Graphic
     {
         public string text = "";
         public int maxVisibleCharacters = 99999;
-        public TMP_TextInfo textInfo = new TMP_TextInfo();
     }
 }

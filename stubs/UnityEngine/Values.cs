@@ -1,4 +1,4 @@
-// Stand-in for Unity's value types and maths: Color, Vector2, Vector3, Bounds, Mathf, Random and AnimationCurve.
+// Stand-in for Unity's value types and maths: Color, Vector2, Vector3, Mathf, Random and AnimationCurve.
 using System;
 
 namespace UnityEngine
@@ -64,11 +64,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
-    }
-
-    public struct Bounds
-    {
-        public Vector3 size;
     }
 
     public static class Mathf

@@ -36,7 +36,6 @@ public class AnimatedText : MonoBehaviour {
     }
 
     IEnumerator TypewriteText(string line, float duration, float afterDuration, System.Action finishedCallback = null) {
-        var textInfo = textComponent.textInfo;
         textComponent.text = line;
         textComponent.maxVisibleCharacters = 0;
         var time = 0f;

@@ -34,14 +34,14 @@ namespace GridModel
 
         public JsonData(JSONNode data) : this()
         {
-            name = (string)data["name"];
-            width = (int)data["width"];
-            height = (int)data["height"];
+            name = data["name"];
+            width = data["width"];
+            height = data["height"];
             colors = new JsonColor[data["colors"].Count];
             for(int i = 0; i < colors.Length; i++)
             {
-                colors[i] = new JsonColor((int)data["colors"][i]["r"], (int)data["colors"][i]["g"],
-                    (int)data["colors"][i]["b"], (string)data["colors"][i]["name"]);
+                colors[i] = new JsonColor(data["colors"][i]["r"], data["colors"][i]["g"],
+                    data["colors"][i]["b"], data["colors"][i]["name"]);
             }
 
             puzzle = new string[data["puzzle"].Count][];
@@ -50,10 +50,10 @@ namespace GridModel
                 puzzle[i] = new string[data["puzzle"][i].Count];
                 for (int j = 0; j < puzzle[i].Length; j++)
                 {
-                    puzzle[i][j] = (string)data["puzzle"][i][j];
+                    puzzle[i][j] = data["puzzle"][i][j];
                 }
             }
-            isSolved = (bool)data["isSolved"];
+            isSolved = data["isSolved"];
 
         }
 
