@@ -344,7 +344,7 @@ public class PuzzleManager : MonoBehaviour
 
         // Deselect block and make sure subCanvasBlocks are not clickable
         float subGridChange = 0.0625f;
-        float scaleChange = subGridChange * (8 - puzzleColors.Count);
+        float scaleChange = subGridChange * (Palette.MAX_PAINTS - puzzleColors.Count);
         foreach (GameObject subGrid in GameObject.FindGameObjectsWithTag("Grid")) {
             subGrid.GetComponent<BoxCollider2D>().enabled = false;
             if (subGrid == selectedGrid) {
@@ -392,7 +392,7 @@ public class PuzzleManager : MonoBehaviour
             }
 
             List<Color> tempColors = puzzleColors.Select(pair => pair.Value).ToList();
-            for (int j = 0; j < 8; j++) {
+            for (int j = 0; j < Palette.MAX_PAINTS; j++) {
                 string numColCanvasName = numberCanvas + "/Number" + colOrRow + "_" + i;
                 string numColCircleName = numColCanvasName + "/Number_Circle_0_" + j;
                 GameObject numCircle = GameObject.Find(numColCircleName);
@@ -437,7 +437,7 @@ public class PuzzleManager : MonoBehaviour
                             text.color = new Color(text.color.r, text.color.g, text.color.b, SOLVED_NUMBER);
                             for (int k = 0; k < outlines.Length; k++) {
                                 var outline = outlines[k];
-                                outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, 0f);
+                                outline.effectColor = new Color(outline.effectColor.r, outline.effectColor.g, outline.effectColor.b, SOLVED_OUTLINE);
                             }
                         }
 
@@ -541,10 +541,10 @@ public class PuzzleManager : MonoBehaviour
             if (rule.CurrentlyFulfilled == true) {
                 colorCircle.a = SOLVED_CIRCLE;
                 numColor.a = SOLVED_NUMBER;
-                outlineColor.a = 0;
+                outlineColor.a = SOLVED_OUTLINE;
             } else {
                 colorCircle.a = LIGHTEN_CIRCLE;
-                numColor.a = 1;
+                numColor.a = LIGHTEN_NUMBER;
                 outlineColor.a = 1;
             } 
 
@@ -598,7 +598,7 @@ public class PuzzleManager : MonoBehaviour
         }
 
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream fileStream = File.Open(Application.persistentDataPath + "/Puzzles/" + filename + ".dat", FileMode.Create);
+        FileStream fileStream = File.Open(Application.persistentDataPath + PUZZLE_FOLDER + "/" + filename + ".dat", FileMode.Create);
         formatter.Serialize(fileStream, new JsonData(gridToSave, puzzleColors));
 
         fileStream.Close();
@@ -638,7 +638,7 @@ public class PuzzleManager : MonoBehaviour
 
     private GridModel.Grid LoadPlayerPuzzle(string filename) {
         GridModel.Grid grid = null;
-        string filePath = Application.persistentDataPath + "/Puzzles/" + filename + ".dat";
+        string filePath = Application.persistentDataPath + PUZZLE_FOLDER + "/" + filename + ".dat";
 
         // Make sure the file exists before trying to read it
         if (File.Exists(filePath)) {
