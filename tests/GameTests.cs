@@ -9,7 +9,7 @@ using Xunit;
 public class GameTests : PlayerTest
 {
     [Fact]
-    public void J1_TheSelectScreenShowsEachCanvasWithMenuMusicAndAWelcome()
+    public void TheSelectScreenShowsEachCanvasWithMenuMusicAndAWelcome()
     {
         Player.Start();
         Assert.True(Get<SpriteRenderer>("Puzzle_0").enabled);
@@ -21,7 +21,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J2_ClickingACanvasLaysOutTheQuartersWithThePuzzleMusic()
+    public void ClickingACanvasLaysOutTheQuartersWithThePuzzleMusic()
     {
         Player.Start();
         Play("click Puzzle_0", "wait 1");
@@ -38,7 +38,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J3_OpeningAQuarterShowsItsCluesPaletteHelpAndBrush()
+    public void OpeningAQuarterShowsItsCluesPaletteHelpAndBrush()
     {
         Player.Start();
         Play("click Puzzle_0", "click Grid_TR", "wait 1");
@@ -58,7 +58,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J4_PickingAPaintGivesTheBrushItsColour()
+    public void PickingAPaintGivesTheBrushItsColour()
     {
         Player.Start();
         Play("click Puzzle_0", "click Grid_TR", "click Paint_1");
@@ -67,7 +67,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J5_PaintingDimsTheMetCluesAndSolvesTheQuarter()
+    public void PaintingDimsTheMetCluesAndSolvesTheQuarter()
     {
         Player.Start();
         Play("click Puzzle_0", "click Grid_TR", "drag Grid_TR/Block_1_0 Grid_TR/Block_1_1 Grid_TR/Block_0_1");
@@ -98,7 +98,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J6_GoingBackSavesTheProgressWhichTheCanvasAndTheReopenedPuzzleShow()
+    public void GoingBackSavesTheProgressWhichTheCanvasAndTheReopenedPuzzleShow()
     {
         Player.Start();
         Play("click Puzzle_0", "click Grid_TR", "click Paint_1", "click Grid_TR/Block_0_0", "click Back Arrow");
@@ -119,7 +119,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J8_TheTracksCrossfadeAndTheVolumeAndAudioCallsActOnTheCurrentOne()
+    public void TheTracksCrossfadeAndTheVolumeAndAudioCallsActOnTheCurrentOne()
     {
         Player.Start();
         Play("click Puzzle_0", "wait 0.5");
@@ -153,7 +153,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J10_EachLineFadesInTypesOutWhileBobTalksAndFadesAfterItsDuration()
+    public void EachLineFadesInTypesOutWhileBobTalksAndFadesAfterItsDuration()
     {
         Player.Start();
         var text = Get<TMP_Text>("Text Box/TextMeshPro Text");
@@ -177,7 +177,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J11_BobPopsInFromHisStartScaleAndPositionAndReplaysOrStopsOnCall()
+    public void BobPopsInFromHisStartScaleAndPositionAndReplaysOrStopsOnCall()
     {
         Player.Start();
         var bob = GameObject.Find("Bob").transform;
@@ -203,7 +203,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J12_TheBrushFollowsThePointerInPlaceOfTheCursor()
+    public void TheBrushFollowsThePointerInPlaceOfTheCursor()
     {
         Player.Start();
         Assert.False(Cursor.visible);
@@ -217,7 +217,7 @@ public class GameTests : PlayerTest
     }
 
     [Fact]
-    public void J13_TheExitButtonQuitsThePlayer()
+    public void TheExitButtonQuitsThePlayer()
     {
         Console.SetIn(new StringReader("click Exit Button\nshow\n"));
         Player.Main();

@@ -8,7 +8,7 @@ using Xunit;
 public class RemixAndPaletteTests : PlayerTest
 {
     [Fact]
-    public void J7_SolvingEveryQuarterRemixesThePuzzleAgainstATwoMinuteClock()
+    public void SolvingEveryQuarterRemixesThePuzzleAgainstATwoMinuteClock()
     {
         Player.Start();
         Play("click Puzzle_0");
@@ -40,7 +40,7 @@ public class RemixAndPaletteTests : PlayerTest
     }
 
     [Fact]
-    public void J9_ThePaletteOpensFurtherUnderThePointerAndClosesBackWhenItLeaves()
+    public void ThePaletteOpensFurtherUnderThePointerAndClosesBackWhenItLeaves()
     {
         Player.Start();
         var palette = GameObject.Find("Palette").transform;
